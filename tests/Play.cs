@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+// The engine is one per process, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Plays the game from its start through the example's commands, and reads what it printed.
+static class Play
+{
+    static StringWriter output;
+
+    public static string Output => output.ToString();
+
+    public static void Boot()
+    {
+        Console.SetOut(output = new StringWriter());
+        Scenes.Boot();
+    }
+
+    // From the start into the Game scene, loaded and not started yet; without enemies unless asked.
+    public static void Game(bool enemies = false)
+    {
+        Boot();
+        Run("key Escape", "call Menu.StartGame", "wait 0.02");
+        One<EnemySpawner>().enabled = enemies;
+    }
+
+    public static void Run(params string[] lines)
+    {
+        foreach (string line in lines) Program.Run(line);
+    }
+
+    public static T One<T>() where T : Object => Object.FindObjectsOfType<T>().Single();
+
+    public static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
+
+    public static GameObject Find(string name) => Engine.objects.Single(go => go.name == name);
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+}
