@@ -33,6 +33,14 @@ static class Play
         foreach (string line in lines) Program.Run(line);
     }
 
+    // Puts a food on the head, as if the head had reached it.
+    public static void Feed()
+    {
+        GameObject food = Object.Instantiate(One<FoodSpawner>().foodPrefab);
+        food.transform.position = One<MopController>().transform.position;
+        Run("wait 0.05");
+    }
+
     public static T One<T>() where T : Object => Object.FindObjectsOfType<T>().Single();
 
     public static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
