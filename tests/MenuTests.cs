@@ -64,15 +64,16 @@ public class MenuTests
     {
         Game(enemies: true);
         Run("wait 0.5", "key Escape");
-        Vector3 enemy = All<EnemyAIComp>()[0].transform.position;
+        Transform enemy = All<EnemyAIComp>()[0].transform;
+        Vector3 paused = enemy.position;
         Run("wait 1");
         Assert.Equal(0, Time.timeScale);
         Assert.True(Find("PausePanel").activeSelf);
-        Assert.Equal(enemy, All<EnemyAIComp>()[0].transform.position);
+        Assert.Equal(paused, enemy.position);
         Run("key Escape", "wait 0.5");
         Assert.Equal(1, Time.timeScale);
         Assert.False(Find("PausePanel").activeSelf);
-        Assert.NotEqual(enemy, All<EnemyAIComp>()[0].transform.position);
+        Assert.NotEqual(paused, enemy.position);
     }
 
     [Fact]

@@ -41,6 +41,14 @@ static class Play
         Run("wait 0.05");
     }
 
+    // An enemy made from the spawner's prefab and put down by hand.
+    public static EnemyAIComp Enemy(float x, float y)
+    {
+        GameObject enemy = Object.Instantiate(One<EnemySpawner>().enemyPrefab);
+        enemy.transform.position = new Vector3(x, y, 0);
+        return enemy.GetComponent<EnemyAIComp>();
+    }
+
     public static T One<T>() where T : Object => Object.FindObjectsOfType<T>().Single();
 
     public static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
