@@ -79,23 +79,7 @@ public class MopTests
     }
 
     [Fact]
-    public void LevelUpFrom101UnlocksStageTwoAndPickupsGrowTheHead()
-    {
-        Game();
-        Run("wait 0.1");
-        MopController mop = One<MopController>();
-        mop.totalMillimeters = 101;
-        Run("call MopController.LevelUP");
-        Assert.Equal(2, mop.level);
-        Assert.True(Find("Level2Evo").activeSelf);
-        Assert.Equal("Активно", mop.textLVL2.text);
-        Assert.Contains("LevelUpSound: sound plays", Output);
-        Feed();
-        Assert.Equal(1.02f, mop.transform.localScale.x, 3);
-    }
-
-    [Fact]
-    public void LevelUpWaitsFor101AndHappensOnce()
+    public void LevelUpWaitsFor101ThenUnlocksStageTwoOnceAndPickupsGrowTheHead()
     {
         Game();
         Run("wait 0.1");
@@ -106,7 +90,12 @@ public class MopTests
         Assert.False(Find("Level2Evo").activeSelf);
         mop.totalMillimeters = 101;
         Run("call MopController.LevelUP", "call MopController.LevelUP");
-        Assert.Single(Regex.Matches(Output, "LevelUpSound"));
+        Assert.Equal(2, mop.level);
+        Assert.True(Find("Level2Evo").activeSelf);
+        Assert.Equal("Активно", mop.textLVL2.text);
+        Assert.Single(Regex.Matches(Output, "LevelUpSound: sound plays"));
+        Feed();
+        Assert.Equal(1.02f, mop.transform.localScale.x, 3);
     }
 
     [Fact]
