@@ -89,11 +89,12 @@ public class CameraKino : MonoBehaviour
     IEnumerator ShakeCoroutine(float amount, float duration)
     {
         isShaking = true;
-        Vector3 originalPos = transform.position;
         float elapsed = 0f;
 
         while (elapsed < duration)
         {
+            // Jitters around where LateUpdate left the camera, so it keeps following the head.
+            Vector3 originalPos = transform.position;
             float x = originalPos.x + Random.Range(-amount, amount);
             float y = originalPos.y + Random.Range(-amount, amount);
 

@@ -277,9 +277,11 @@ public class EnemyAIComp : MonoBehaviour
 
     void AttackPlayer()
     {
-        // Reads player.position and the player's MopController, so player must be assigned. Every
-        // AnimatedDead in the scene gets StartDead, not only the one on the player.
-        Debug.Log($"ВРЕГ АТАКУЕТ! Дистанция: {Vector2.Distance(transform.position, player.position)}");
+        // One attack per contact: no new attack while a retreat is running.
+        if (currentState == EnemyState.Retreating) return;
+
+        // Every AnimatedDead in the scene gets StartDead, not only the one on the player.
+        Debug.Log($"ВРЕГ АТАКУЕТ! Дистанция: {(player != null ? Vector2.Distance(transform.position, player.position).ToString() : "Игрок не найден")}");
 
         // FindObjectsOfType skips inactive objects.
         AnimatedDead[] deadScripts = FindObjectsOfType<AnimatedDead>();
@@ -298,7 +300,7 @@ public class EnemyAIComp : MonoBehaviour
             Debug.LogWarning("Скрипты AnimatedDead не найдены!");
         }
 
-        player.GetComponent<MopController>().SetControl(false);
+        if (player != null) player.GetComponent<MopController>().SetControl(false);
 
         // StartCoroutine runs StartRetreat up to its first yield immediately, so the state is
         // already Retreating when this returns.
@@ -379,7 +381,7 @@ public class EnemyAIComp : MonoBehaviour
         }
 
         // Если столкнулись с другим врагом - можно тоже отступить
-        if (other.CompareTag("Enemy") && other.gameObject != gameObject)
+        if (other.CompareTag("Enemy") && other.gameObject != gameObject && currentState != EnemyState.Retreating)
         {
             Debug.Log($"Враг столкнулся с другим врагом: {other.gameObject.name}");
             retreatDirection = (transform.position - other.transform.position).normalized;
@@ -424,7 +426,7 @@ public class EnemyAIComp : MonoBehaviour
         }
 
         // Если столкнулись с другим врагом
-        if (collision.gameObject.CompareTag("Enemy") && collision.gameObject != gameObject)
+        if (collision.gameObject.CompareTag("Enemy") && collision.gameObject != gameObject && currentState != EnemyState.Retreating)
         {
             Debug.Log($"Враг столкнулся с другим врагом (коллизия): {collision.gameObject.name}");
             retreatDirection = (transform.position - collision.transform.position).normalized;

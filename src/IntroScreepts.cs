@@ -199,8 +199,7 @@ public class IntroScreepts : MonoBehaviour
         if (nextIndex < introScreens.Count)
         {
             StartCoroutine(TransitionToScreen(nextIndex));
-            // After autoSkipDelay, advances again only if the transition has already landed on
-            // that screen.
+            // Once the transition has landed on that screen, advances again after autoSkipDelay.
             StartCoroutine(DelayedSkip(nextIndex));
         }
         else
@@ -211,6 +210,7 @@ public class IntroScreepts : MonoBehaviour
 
     IEnumerator DelayedSkip(int currentIndex)
     {
+        while (isTransitioning) yield return null;
         yield return new WaitForSeconds(autoSkipDelay);
         if (currentIndex == currentScreenIndex)
         {

@@ -126,6 +126,13 @@ public class EnemyTests
         Assert.True(enemy.rb.linearVelocity.y < 0);
         Run("wait 2");
         Assert.Equal(Returning, enemy.GetCurrentState());
+        Game();
+        Run("wait 0.5");
+        One<MopController>().gameObject.tag = "Untagged";
+        enemy = Enemy(0, -1.75f);
+        Run("wait 0.05");
+        Assert.Equal(Retreating, enemy.GetCurrentState());
+        Assert.DoesNotContain("NullReferenceException", Output);
     }
 
     [Fact]

@@ -13,6 +13,10 @@ public class MenuTests
         Assert.True(Find("Screen2").activeSelf);
         Run("wait 14");
         Assert.Equal("Menu", Scene);
+        Boot();
+        One<IntroScreepts>().autoSkip = true;
+        Run("wait 2", "down", "up", "wait 7");
+        Assert.Equal("Menu", Scene);
     }
 
     [Fact]
