@@ -72,7 +72,7 @@ public class MopController : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            Vector2 mousePos = (Vector2)mainCam.ScreenToWorldPoint(Input.mousePosition);
+            Vector2 mousePos = mainCam.ScreenToWorldPoint(Input.mousePosition);
 
             // A drag starts only when the press lands on the chain: within 0.3 units of the head
             // or 0.2 of any other segment. These radii match the circles drawn in OnDrawGizmos.
@@ -98,7 +98,7 @@ public class MopController : MonoBehaviour
         if (isFollowing)
         {
             // The target is sampled every frame here and consumed in FixedUpdate.
-            targetPosition = (Vector2)mainCam.ScreenToWorldPoint(Input.mousePosition);
+            targetPosition = mainCam.ScreenToWorldPoint(Input.mousePosition);
         }
     }
 
