@@ -436,9 +436,6 @@ public class EnemyAIComp : MonoBehaviour
 
     void DebugCurrentState(float distanceToPlayer)
     {
-        string stateInfo = $"Состояние: {currentState}";
-        string playerInfo = player != null ? $"Игрок: {player.position}, Дистанция: {distanceToPlayer:F2}" : "Игрок не найден";
-
         // Визуализация направлений
         Debug.DrawLine(transform.position, transform.position + (Vector3)wanderDirection * 2f,
                       currentState == EnemyState.Wandering ? Color.blue : Color.gray);
